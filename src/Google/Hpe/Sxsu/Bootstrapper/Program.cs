@@ -384,8 +384,8 @@ namespace Google.Hpe.Sxsu.Bootstrapper {
               exeDir.Equals(installFolder, StringComparison.InvariantCultureIgnoreCase);
           if (!isExeDirEqualToDefaultInstallFolder && !isExeDirEqualToInstallFolder) {
             Trace.WriteLine("Prereq: Bootstrapper not running from "
-                      + $@"{_defaultInstallFolder} or {installFolder},",
-                      $@" but {exeDir}.");
+                      + $@"{_defaultInstallFolder} or {installFolder},"
+                      + $@" but {exeDir}.");
             return false;
           }
 

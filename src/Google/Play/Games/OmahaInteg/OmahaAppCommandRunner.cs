@@ -30,7 +30,7 @@ namespace Google.Play.Games.OmahaInteg
                 yield return state;
 
                 OmahaAppCommandStatus status = state.Status;
-                isDone = status == OmahaAppCommandStatus.Done ||
+                isDone = status == OmahaAppCommandStatus.Complete ||
                     status == OmahaAppCommandStatus.Error;
             }
         }

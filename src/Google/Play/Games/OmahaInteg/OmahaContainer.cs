@@ -41,7 +41,7 @@ namespace Google.Play.Games.OmahaInteg
             ICurrentState currentState = null;
             try
             {
-                currentState = _appObject.currentState;
+                currentState = (ICurrentState)_appObject.currentState;
                 int rawStatus = currentState.stateValue;
                 OmahaUpdateStatus status =
                     Enum.IsDefined(typeof(OmahaUpdateStatus), rawStatus)
@@ -69,7 +69,7 @@ namespace Google.Play.Games.OmahaInteg
                     case OmahaUpdateStatus.Init:
                     case OmahaUpdateStatus.UpdateAvailable:
                     case OmahaUpdateStatus.Downloading:
-                    case OmahaUpdateStatus.Downloaded:
+                    case OmahaUpdateStatus.DownloadComplete:
                     case OmahaUpdateStatus.Installing:
                     case OmahaUpdateStatus.ReadyToInstall:
                     case OmahaUpdateStatus.InstallComplete:

@@ -54,7 +54,9 @@ public enum OmahaUpdateStatus {
 
   NoUpdate = 16,
 
-  Error = 17
+  Error = 17,
+
+  UserCanceled = 18
 };
 
 // <summary>
