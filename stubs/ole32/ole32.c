@@ -41,7 +41,7 @@ typedef struct { uint16_t type, reserved[3]; void *value, *extra; } VARIANT;
 #define E_NOTIMPL ((HRESULT)0x80004001)
 #define E_UNEXPECTED ((HRESULT)0x8000FFFF)
 #define E_INVALIDARG ((HRESULT)0x80070057)
-#define E_FILE_NOT_FOUND ((HRESULT)0x80070002)
+#define E_FAIL ((HRESULT)0x80004005)
 #define REGDB_E_CLASSNOTREG ((HRESULT)0x80040154)
 #define VT_BSTR 8
 
@@ -326,7 +326,7 @@ static HRESULT CreateInstalledApp(Bundle *self, BSTR id) {
   int installed = stat(folder, &info) == 0 && S_ISDIR(info.st_mode);
   free(folder);
   free(app_id);
-  return installed ? AddApp(self, id) : E_FILE_NOT_FOUND;
+  return installed ? AddApp(self, id) : E_FAIL;
 }
 
 static HRESULT GetAppWeb(Bundle *self, int32_t index, Object **out) {
