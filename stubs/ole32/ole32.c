@@ -215,10 +215,11 @@ static HRESULT GetOutput(Command *self, BSTR *out) {
   return S_OK;
 }
 
-static char **SplitCommandLine(const char *line) {
-  char **argv = calloc(strlen(line) + 2, sizeof *argv), *out = malloc(strlen(line) + 1);
+// Splits the line in place into the words that it returns.
+static char **SplitCommandLine(char *line) {
+  char **argv = calloc(strlen(line) + 2, sizeof *argv), *out = line;
   int argc = 0, quoted = 0, in_word = 0;
-  for (const char *c = line; *c; c++) {
+  for (char *c = line; *c; c++) {
     if (!quoted && (*c == ' ' || *c == '\t')) {
       if (in_word) *out++ = 0;
       in_word = 0;
@@ -268,7 +269,6 @@ static HRESULT Execute(Command *self, VARIANT arg1, VARIANT arg2, VARIANT arg3, 
     self->pipe = output[0];
     self->status = CommandRunning;
   }
-  free(argv[0]);
   free(argv);
   free(line);
   return S_OK;
