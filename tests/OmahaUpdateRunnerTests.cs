@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Runtime.InteropServices;
 using Google.Play.Games.OmahaInteg;
 using Microsoft.Win32;
@@ -12,13 +13,15 @@ namespace Bootstrapper.Tests
     public class OmahaUpdateRunnerTests
     {
         [Fact]
-        public void UpdateRunsToInstallCompleteOrIsCanceled()
+        public void UpdateRunsToInstallCompleteNoUpdateOrIsCanceled()
         {
             string appId = "{" + Guid.NewGuid() + "}";
+            string clientKey = $@"SOFTWARE\WOW6432Node\Google\Update\Clients\{appId}";
             using (RegistryKey machine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
             {
-                machine.CreateSubKey($@"SOFTWARE\WOW6432Node\Google\Update\Clients\{appId}").Close();
+                machine.CreateSubKey(clientKey).Close();
             }
+            Environment.SetEnvironmentVariable("UPDATE_VERSION", "2.0");
             var proceeded = new[]
             {
                 OmahaUpdateStatus.Init, OmahaUpdateStatus.UpdateAvailable,
@@ -33,6 +36,15 @@ namespace Bootstrapper.Tests
                 Poll(OmahaUpdateRunner.CreateForInstalledApp(appId), state => { last = state; state.Cancel(); }));
             Assert.True(last.IsCanceled);
 
+            using (RegistryKey machine = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64))
+            using (RegistryKey client = machine.OpenSubKey(clientKey, true))
+            {
+                client.SetValue("pv", "2.0");
+            }
+            Assert.Equal(
+                new[] { OmahaUpdateStatus.Init, OmahaUpdateStatus.NoUpdate },
+                Poll(OmahaUpdateRunner.CreateForInstalledApp(appId), state => state.Proceed()));
+
             Assert.Throws<COMException>(() => OmahaUpdateRunner.CreateForInstalledApp("{" + Guid.NewGuid() + "}"));
         }
 
@@ -41,7 +53,7 @@ namespace Bootstrapper.Tests
             var statuses = new List<OmahaUpdateStatus>();
             using (runner)
             {
-                foreach (OmahaUpdateState state in runner.PollUntilDone())
+                foreach (OmahaUpdateState state in runner.PollUntilDone().Take(10))
                 {
                     statuses.Add(state.Status);
                     onState(state);

@@ -13,7 +13,8 @@
  * of the key Commands\{name} under it. Executing a command replaces %1 to %9 with the string
  * arguments, splits the line as Windows does (spaces separate, double quotes group; no shell),
  * and starts it with its output captured. The update steps move an app from Init through
- * UpdateAvailable and ReadyToInstall to InstallComplete; cancel ends it in Error, canceled.
+ * UpdateAvailable (or NoUpdate, see CheckForUpdate) and ReadyToInstall to InstallComplete; cancel
+ * ends it in Error, canceled.
  */
 #define _GNU_SOURCE
 #include <ctype.h>
@@ -47,7 +48,7 @@ typedef struct { uint16_t type, reserved[3]; void *value, *extra; } VARIANT;
 
 // The updater's numbers, as in OmahaEnums.cs.
 enum { StateInit = 1, StateUpdateAvailable = 4, StateReadyToInstall = 11,
-       StateInstallComplete = 14, StateError = 17 };
+       StateInstallComplete = 14, StateNoUpdate = 16, StateError = 17 };
 enum { CommandInit = 1, CommandRunning = 2, CommandError = 3, CommandComplete = 4 };
 
 typedef struct Object Object;
@@ -133,9 +134,10 @@ static char *ClientKeyFolder(const char *app_id, const char *command) {
   return folder;
 }
 
-// Reads the CommandLine value of the app's command, as Mono's store writes it in values.xml.
-static char *ReadCommandLine(const char *app_id, const char *command) {
-  char *folder = ClientKeyFolder(app_id, command), *path, *xml = NULL, *result = NULL;
+// Reads a string value of the app's client key or command, as Mono's store writes it in
+// values.xml.
+static char *ReadValue(const char *app_id, const char *command, const char *name) {
+  char *folder = ClientKeyFolder(app_id, command), *path, *pattern, *xml = NULL, *result = NULL;
   size_t size = 0;
   asprintf(&path, "%s/values.xml", folder);
   FILE *file = fopen(path, "r");
@@ -143,7 +145,8 @@ static char *ReadCommandLine(const char *app_id, const char *command) {
     getdelim(&xml, &size, 0, file);
     fclose(file);
   }
-  char *value = xml ? strstr(xml, "name=\"CommandLine\"") : NULL;
+  asprintf(&pattern, "name=\"%s\"", name);
+  char *value = xml ? strstr(xml, pattern) : NULL;
   char *start = value ? strchr(value, '>') : NULL, *end = start ? strstr(start, "</value>") : NULL;
   if (end) {
     static const char *entities[][2] = {
@@ -157,6 +160,7 @@ static char *ReadCommandLine(const char *app_id, const char *command) {
     }
   }
   free(xml);
+  free(pattern);
   free(path);
   free(folder);
   return result;
@@ -281,7 +285,7 @@ static void DestroyApp(Object *self) { free(((App *)self)->id); }
 
 static HRESULT GetCommand(App *self, BSTR name, Object **out) {
   char *command_name = FromBstr(name);
-  char *command_line = ReadCommandLine(self->id, command_name);
+  char *command_line = ReadValue(self->id, command_name, "CommandLine");
   free(command_name);
   *out = NULL;
   if (command_line) {
@@ -345,7 +349,17 @@ static HRESULT MoveApp(Bundle *self, int state) {
   return S_OK;
 }
 
-static HRESULT CheckForUpdate(Bundle *self) { return MoveApp(self, StateUpdateAvailable); }
+// There is no update server: the version on offer is UPDATE_VERSION, and an app whose client key
+// holds that version as pv has no update.
+static HRESULT CheckForUpdate(Bundle *self) {
+  if (!self->app) return E_UNEXPECTED;
+  const char *offered = getenv("UPDATE_VERSION");
+  char *installed = ReadValue(self->app->id, NULL, "pv");
+  int available = offered && *offered && !(installed && strcmp(installed, offered) == 0);
+  free(installed);
+  return MoveApp(self, available ? StateUpdateAvailable : StateNoUpdate);
+}
+
 static HRESULT Download(Bundle *self) { return MoveApp(self, StateReadyToInstall); }
 static HRESULT Install(Bundle *self) { return MoveApp(self, StateInstallComplete); }
 static HRESULT Cancel(Bundle *self) { return MoveApp(self, StateError); }

@@ -196,8 +196,8 @@ namespace Google.Play.Games.OmahaInteg
             const int nonHttpErrorCodeValue = 0;
 
             // If extraCode == 0,  then it's some error other than HTTP wire protocol.
-            // OR the error code is not an HTTPCode then we return the top level.
-            if ((errorCode >= minimumHttpStatusCode && errorCode <= maximumHttpStatusCode)
+            // OR the extra code is not an HTTPCode then we return the top level.
+            if ((extraCode >= minimumHttpStatusCode && extraCode <= maximumHttpStatusCode)
                 && extraCode != nonHttpErrorCodeValue)
             {
                 return extraCode;

@@ -54,9 +54,7 @@ public enum OmahaUpdateStatus {
 
   NoUpdate = 16,
 
-  Error = 17,
-
-  UserCanceled = 18
+  Error = 17
 };
 
 // <summary>

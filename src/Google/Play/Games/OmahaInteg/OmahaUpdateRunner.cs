@@ -32,7 +32,7 @@ namespace Google.Play.Games.OmahaInteg
 
                 OmahaUpdateStatus status = state.Status;
                 isDone = (status == OmahaUpdateStatus.InstallComplete)
-                      || (status == OmahaUpdateStatus.UserCanceled)
+                      || (status == OmahaUpdateStatus.NoUpdate)
                       || (status == OmahaUpdateStatus.Error);
             }
         }
