@@ -53,9 +53,9 @@ enum { CommandInit = 1, CommandRunning = 2, CommandError = 3, CommandComplete = 
 
 typedef struct Object Object;
 struct Object { void **vtable; int refs; void (*destroy)(Object *); };
-typedef struct { Object base; char *id; int state, canceled; } App;
+typedef struct { Object base; char *id; int state; } App;
 typedef struct { Object base; App *app; } Bundle;
-typedef struct { Object base; int state, canceled; } State;
+typedef struct { Object base; int state; } State;
 typedef struct {
   Object base;
   char *command_line, *output;
@@ -170,8 +170,9 @@ static char *ReadValue(const char *app_id, const char *command, const char *name
 static HRESULT GetStateValue(State *self, int32_t *out) { *out = self->state; return S_OK; }
 static HRESULT GetZero(State *self, int32_t *out) { *out = 0; return S_OK; }
 static HRESULT GetEmpty(State *self, BSTR *out) { *out = ToBstr("", 0); return S_OK; }
+// Only cancel ends an app in Error here.
 static HRESULT GetIsCanceled(State *self, int16_t *out) {
-  *out = self->canceled ? -1 : 0;
+  *out = self->state == StateError ? -1 : 0;
   return S_OK;
 }
 static void *StateVtable[] = {
@@ -300,7 +301,6 @@ static HRESULT GetCommand(App *self, BSTR name, Object **out) {
 static HRESULT GetCurrentState(App *self, Object **out) {
   State *state = NewObject(sizeof(State), StateVtable, NULL);
   state->state = self->state;
-  state->canceled = self->canceled;
   *out = &state->base;
   return S_OK;
 }
@@ -345,7 +345,6 @@ static HRESULT Initialize(Bundle *self) { return S_OK; }
 static HRESULT MoveApp(Bundle *self, int state) {
   if (!self->app) return E_UNEXPECTED;
   self->app->state = state;
-  self->app->canceled = state == StateError;
   return S_OK;
 }
 
