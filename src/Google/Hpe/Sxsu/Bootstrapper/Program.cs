@@ -361,7 +361,7 @@ namespace Google.Hpe.Sxsu.Bootstrapper {
           string installFolderValue = key?.GetValue("InstallFolder") as string;
           // A missing product key yields null through ?., so this check also covers an absent key.
           // The later uses of key without ?. rely on that.
-          if (installFolderValue == null || string.IsNullOrEmpty(installFolderValue)) {
+          if (string.IsNullOrEmpty(installFolderValue)) {
             Trace.WriteLine("Prereq: Play Games not installed.");
             return false;
           }
@@ -395,7 +395,7 @@ namespace Google.Hpe.Sxsu.Bootstrapper {
           string appIdValue = key.GetValue("OmahaAppId") as string;
           // Without an updater app id there is neither a mutex name nor an updater command, so the
           // run stops here.
-          if (appIdValue == null || string.IsNullOrEmpty(appIdValue)) {
+          if (string.IsNullOrEmpty(appIdValue)) {
             Trace.WriteLine("Prereq: Play Games not installed with Omaha.");
             return false;
           }
@@ -403,11 +403,8 @@ namespace Google.Hpe.Sxsu.Bootstrapper {
 
           // (3) Retrieve the user name and the command line for the apply-new-version
           // command of HPE Play Games.
-          string userNameValue = key.GetValue("UserName") as string;
           // A missing UserName value leaves null, which Run treats as allowing any user.
-          if (userNameValue != null) {
-            userName = userNameValue;
-          }
+          userName = key.GetValue("UserName") as string;
 
           // The WOW6432Node path, read through the 64-bit view, reaches the 32-bit registry area.
           // A missing client key fails the preconditions, but a missing command subkey or
@@ -422,9 +419,9 @@ namespace Google.Hpe.Sxsu.Bootstrapper {
                 clientKey.OpenSubKey(@"Commands\apply-new-version")) {
               string commandLineValue =
                   applyNewVersionKey?.GetValue("CommandLine") as string;
-              if (commandLineValue != null && !string.IsNullOrEmpty(commandLineValue)) {
+              if (!string.IsNullOrEmpty(commandLineValue)) {
                 Trace.WriteLine("apply-new-version command line found:");
-                Trace.WriteLine(commandLineValue ?? "");
+                Trace.WriteLine(commandLineValue);
                 applyNewVersionCommandLine = commandLineValue;
               }
             }
