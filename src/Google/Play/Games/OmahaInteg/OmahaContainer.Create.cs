@@ -36,10 +36,8 @@ namespace Google.Play.Games.OmahaInteg
             }
             catch
             {
-                ReleaseComObject(appCommandObject);
-                ReleaseComObject(appObject);
-                ReleaseComObject(appBundleObject);
-                ReleaseComObject(googleUpdate3Object);
+                // Releases whatever was created so far, as Dispose does.
+                new OmahaContainer(googleUpdate3Object, appBundleObject, appObject, appCommandObject).Dispose();
                 throw;
             }
         }
